@@ -49,5 +49,15 @@ namespace Tests
             Assert.Equal(255, rc);
             Assert.StartsWith("Could not add certificate:", output);
         }
+
+        [Fact]
+        public void ReturnsMinusOneWithoutTheCertificateFile()
+        {
+            File.Delete(Path.Combine(Folder, "AgilentCredentials.cer"));
+
+            string output;
+            Assert.Equal(255, Run("mono", "InstallX509Certificate.exe", Folder, new Dictionary<string, string>(), out output));
+            Assert.StartsWith("Could not add certificate:", output);
+        }
     }
 }

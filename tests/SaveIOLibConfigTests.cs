@@ -59,6 +59,7 @@ namespace Tests
             Assert.Equal(new[] { SavedRoot, SavedRoot + @"\interfaces", SavedRoot + @"\interfaces\lan0" }, SavedRows("IORegEntries"));
             Assert.Equal(new[]
             {
+                SavedRoot + @"\interfaces\lan0|Hosts|alpha" + "\nbeta",
                 SavedRoot + @"\interfaces\lan0|Mask|FF-00-10",
                 SavedRoot + @"\interfaces\lan0|Port|5025",
                 SavedRoot + "|LogLevel|verbose"
@@ -102,7 +103,7 @@ namespace Tests
             File.WriteAllText(Path.Combine(software, "maker", "iolib", "currentversion", "values.xml"),
                 "<values><value name=\"LogLevel\" type=\"string\">verbose</value></values>");
 
-            Assert.Equal(0, Save());
+            Assert.Equal(255, Save());
 
             Assert.False(File.Exists(Path.Combine(saved, "ioRegInfo.xml")));
         }

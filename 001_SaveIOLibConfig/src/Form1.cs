@@ -74,8 +74,8 @@ namespace SaveIOLibConfig
                             dataRow["SubKeyName"] = regEntrySaved;
                             dataRow["ValueName"] = value;
                             // Binary values are stored as dash-separated hex. For example, bytes
-                            // 0x01 and 0xAB become "01-AB". Every other type is stored through
-                            // ToString, so multi-string values lose their individual strings.
+                            // 0x01 and 0xAB become "01-AB". Multi-string values are stored one
+                            // string a line, and every other type through ToString.
                             if (rk.GetValue(value).GetType().ToString() == "System.Byte[]")
                             {
                                 Byte[] byteArray = (Byte[])(rk.GetValue(value));
@@ -83,7 +83,7 @@ namespace SaveIOLibConfig
                             }
                             else
                             {
-                                dataRow["Value"] = rk.GetValue(value).ToString();
+                                dataRow["Value"] = rk.GetValue(value) is string[] ? String.Join("\n", (string[])rk.GetValue(value)) : rk.GetValue(value).ToString();
                             }
                             // Add the row to the DataTable.
                             valueTable.Rows.Add(dataRow);
@@ -274,7 +274,7 @@ namespace SaveIOLibConfig
                                 }
                                 else
                                 {
-                                    valueRow["Value"] = master.GetValue(value).ToString();
+                                    valueRow["Value"] = master.GetValue(value) is string[] ? String.Join("\n", (string[])master.GetValue(value)) : master.GetValue(value).ToString();
                                 }
                                 // Add the row to the DataTable.
                                 valueTable.Rows.Add(valueRow);
@@ -364,7 +364,7 @@ namespace SaveIOLibConfig
                                                 }
                                                 else
                                                 {
-                                                    valueRow["Value"] = alias.GetValue(subValue).ToString();
+                                                    valueRow["Value"] = alias.GetValue(subValue) is string[] ? String.Join("\n", (string[])alias.GetValue(subValue)) : alias.GetValue(subValue).ToString();
                                                 }
                                                 // Add the row to the DataTable.
                                                 valueTable.Rows.Add(valueRow);
@@ -426,7 +426,7 @@ namespace SaveIOLibConfig
                                                 }
                                                 else
                                                 {
-                                                    valueRow["Value"] = alias.GetValue(subValue).ToString();
+                                                    valueRow["Value"] = alias.GetValue(subValue) is string[] ? String.Join("\n", (string[])alias.GetValue(subValue)) : alias.GetValue(subValue).ToString();
                                                 }
                                                 // Add the row to the DataTable.
                                                 valueTable.Rows.Add(valueRow);
@@ -478,7 +478,7 @@ namespace SaveIOLibConfig
                                                 }
                                                 else
                                                 {
-                                                    valueRow["Value"] = alias.GetValue(subValue).ToString();
+                                                    valueRow["Value"] = alias.GetValue(subValue) is string[] ? String.Join("\n", (string[])alias.GetValue(subValue)) : alias.GetValue(subValue).ToString();
                                                 }
                                                 // Add the row to the DataTable.
                                                 valueTable.Rows.Add(valueRow);
@@ -530,7 +530,7 @@ namespace SaveIOLibConfig
                                                 }
                                                 else
                                                 {
-                                                    valueRow["Value"] = alias.GetValue(subValue).ToString();
+                                                    valueRow["Value"] = alias.GetValue(subValue) is string[] ? String.Join("\n", (string[])alias.GetValue(subValue)) : alias.GetValue(subValue).ToString();
                                                 }
                                                 // Add the row to the DataTable.
                                                 valueTable.Rows.Add(valueRow);
@@ -620,9 +620,11 @@ namespace SaveIOLibConfig
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
-                    //error
+                    // -1 becomes the process exit code.
+                    Console.WriteLine("Could not save the configuration: {0}", e.Message);
+                    Environment.ExitCode = -1;
                 }
             }
             #endregion genSave

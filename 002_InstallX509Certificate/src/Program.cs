@@ -11,12 +11,11 @@ namespace InstallX509Certificate
             X509Certificate2 cert;
 
             var certStore = new X509Store(StoreName.TrustedPublisher, StoreLocation.LocalMachine);
-            // Resolved against the working folder and loaded outside the try, so a missing or
-            // unreadable file ends the program with an unhandled exception instead of returning
-            // -1.
-            cert = new X509Certificate2("AgilentCredentials.cer", (string)null, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.PersistKeySet);
 
             try { 
+                // Resolved against the working folder; a missing or unreadable file lands in the
+                // catch too.
+                cert = new X509Certificate2("AgilentCredentials.cer", (string)null, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.PersistKeySet);
                 // Writing to the machine store needs administrator rights; refusal lands in the
                 // catch.
                 certStore.Open(OpenFlags.ReadWrite); 
