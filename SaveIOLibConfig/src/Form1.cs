@@ -148,7 +148,7 @@ namespace SaveIOLibConfig
 
                 string driverFolder;
 
-                const string localMachine = "SOFTWARE";
+                const string softwareKey = "SOFTWARE";
                 string regSoftIOLibraries;
 
                 // With only the second key present, its fixed path is the source root. Otherwise
@@ -156,13 +156,13 @@ namespace SaveIOLibConfig
                 // KeyName "K" give "SOFTWARE\M\K\CurrentVersion".
                 if (recentVersionKey == null)
                 {
-                    regRoot = localMachine + @"\Hewlett-Packard\SICL\CurrentVersion";
+                    regRoot = softwareKey + @"\Hewlett-Packard\SICL\CurrentVersion";
                 }
                 else
                 {
                     string mfgName = (string)recentVersionKey.GetValue("MfgName");
                     string keyName = (string)recentVersionKey.GetValue("KeyName");
-                    regRoot = localMachine + @"\" + mfgName + @"\" + keyName + @"\CurrentVersion";
+                    regRoot = softwareKey + @"\" + mfgName + @"\" + keyName + @"\CurrentVersion";
                 }
                 // These keys were only needed to pick the root; they are closed before the long
                 // save begins.
